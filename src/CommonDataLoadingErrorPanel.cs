@@ -8,6 +8,13 @@ namespace SolmeTix
 			get; private set;
 		}
 
+		public CommonDataLoadingErrorPanel()
+		{
+			// Lines 0 lets the message wrap at PreferredMaxLayoutWidth.
+			ErrorMessage = new UILabel { Lines = 0 };
+			AddSubview(ErrorMessage);
+		}
+
 		public override void MovedToSuperview()
 		{
 			var anchestor = Superview;

@@ -6,6 +6,12 @@ namespace SolmeTix
 	{
 		public UIActivityIndicatorView ActivityIndicator { get; private set; }
 
+		public CommonPageActivityIndicator()
+		{
+			ActivityIndicator = new UIActivityIndicatorView();
+			AddSubview(ActivityIndicator);
+		}
+
 		public override void MovedToSuperview()
 		{
 			this.BackgroundColor = GetBackgroundColor();

@@ -3,6 +3,7 @@ using System.Collections.Specialized;
 using System.ComponentModel;
 using System.Linq;
 using SolmeTix;
+using SolmeTix.Presentation.Bindings;
 using Foundation;
 using UIKit;
 using CoreGraphics;

@@ -2,6 +2,7 @@ using System;
 using CoreGraphics;
 using Foundation;
 using UIKit;
+using SolmeTix.Presentation.Frames;
 
 namespace SolmeTix.List
 {

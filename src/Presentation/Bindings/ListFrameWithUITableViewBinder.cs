@@ -6,10 +6,11 @@ using System.Linq;
 using UIKit;
 using Foundation;
 using SolmeTix.Presentation.Bindings.List;
-using SolmeTix.Presentation.Managers;
 
 namespace SolmeTix.Presentation.Bindings
 {
+    using SolmeTix.Presentation.Managers;
+
     /// <summary>
     /// Binds an IListFrame to a UITableView: installs the table source, reloads rows when the data
     /// changes, mirrors SelectedItemsIndexes onto row selection, and registers itself on the frame
@@ -108,7 +109,7 @@ namespace SolmeTix.Presentation.Bindings
 			if (adapter == null)
 				return;
 				
-            if (this.Frame.SelectedItemsIndexes[0] < 0 || this.Frame.SelectedItemsIndexes[0] >= this.Frame.SelectedItemsIndexes.Length)
+            if (this.Frame.SelectedItemsIndexes[0] < 0 || this.Frame.SelectedItemsIndexes[0] >= this.Frame.DataSource.Cast<object>().Count())
             {
                 this.Frame.SelectedItemsIndexes = new int[0];
                 return;

@@ -5,6 +5,7 @@ using System.Linq;
 using UIKit;
 using Foundation;
 using System.ComponentModel;
+using System.Collections.Specialized;
 
 namespace SolmeTix.Presentation.Bindings
 {
@@ -50,6 +51,14 @@ namespace SolmeTix.Presentation.Bindings
             _sections.Clear();
             CollectSections();
             CollectionView.ReloadData();
+        }
+
+        /// <summary>
+        /// Any change of the collection rebuilds the sections and reloads the view.
+        /// </summary>
+        public void HandleCollectionChanged(NotifyCollectionChangedEventArgs args)
+        {
+            Refresh();
         }
 
         protected override void Dispose(bool disposing)
@@ -139,7 +148,7 @@ namespace SolmeTix.Presentation.Bindings
             return _paths[index];
         }
 
-        protected object GetItemAtIndex(NSIndexPath indexPath)
+        public object GetItemAtIndex(NSIndexPath indexPath)
         {
             return _dataSource[_sections[indexPath.Section].ItemIndexes[indexPath.Row]];
         }

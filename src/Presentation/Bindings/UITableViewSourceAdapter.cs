@@ -161,7 +161,7 @@ namespace SolmeTix.Presentation.Bindings
 			{
 				cell.GestureRecognizers = new UIGestureRecognizer[] { new UITapGestureRecognizer(OnCellClicked), new UILongPressGestureRecognizer(OnCellLongClicked) };
 			}
-			cell.Bind(item);
+			cell.BindFrame(item);
 
 			(cell as IBindableCell)?.Update(GetItemPosition(indexPath), GetTablePosition(indexPath));
 			return cell;

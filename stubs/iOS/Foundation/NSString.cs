@@ -6,7 +6,7 @@ namespace Foundation
 {
 	public class NSString : NSObject
 	{
-		readonly string _value;
+		private protected string _value;
 
 		public NSString(string s)
 		{

@@ -151,11 +151,17 @@ namespace UIKit
 
 		internal virtual void RemoveFromSuperviewSilently()
 		{
+			Superview.WillRemoveSubview(this);
 			Superview._subviews.Remove(this);
 			Superview = null;
 		}
 
 		public virtual void MovedToSuperview()
+		{
+		}
+
+		/// <summary>Called on the superview before a subview leaves it.</summary>
+		public virtual void WillRemoveSubview(UIView uiview)
 		{
 		}
 
@@ -299,6 +305,11 @@ namespace UIKit
 		internal virtual void OnRecognized()
 		{
 		}
+	}
+
+	public class UIGestureRecognizerDelegate : NSObject
+	{
+		public virtual bool ShouldRecognizeSimultaneously(UIGestureRecognizer gestureRecognizer, UIGestureRecognizer otherGestureRecognizer) => false;
 	}
 
 	public class UITapGestureRecognizer : UIGestureRecognizer
