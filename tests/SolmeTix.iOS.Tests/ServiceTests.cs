@@ -188,7 +188,7 @@ namespace SolmeTix.iOS.Tests
 			});
 			Task.Run(() => dispatcher.BeginInvoke(() => onMain.Add(NSThread.IsMain))).Wait();
 			App.WaitUntil(() => onMain.Count == 1);
-			Timer.Main.SheduleAction(() => onMain.Add(NSThread.IsMain), 100);
+			Timer.Main.SheduleAction(() => onMain.Add(NSThread.IsMain), 300);
 			Assert.Single(onMain);
 			App.WaitUntil(() => onMain.Count == 2);
 
