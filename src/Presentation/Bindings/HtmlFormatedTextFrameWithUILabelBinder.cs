@@ -81,10 +81,10 @@ namespace SolmeTix.Presentation.Bindings
                         // from the HTML font.
                         var newFontDescriptor = oldFont.FontDescriptor.CreateWithFamily(View.Font.FamilyName);
 
-                        // CreateWithTraits replaces the trait set, so both traits go in one call.
-                        var kept = traits & (UIFontDescriptorSymbolicTraits.Bold | UIFontDescriptorSymbolicTraits.Italic);
-                        if (kept != 0)
-                            newFontDescriptor = newFontDescriptor.CreateWithTraits(kept);
+                        if (traits.HasFlag(UIFontDescriptorSymbolicTraits.Bold))
+                            newFontDescriptor = newFontDescriptor.CreateWithTraits(UIFontDescriptorSymbolicTraits.Bold);
+                        if (traits.HasFlag(UIFontDescriptorSymbolicTraits.Italic))
+                            newFontDescriptor = newFontDescriptor.CreateWithTraits(newFontDescriptor.SymbolicTraits | UIFontDescriptorSymbolicTraits.Italic);
 
                         // A descriptor can come back null when the family has no face for the
                         // trait; such a run keeps its HTML font.
