@@ -76,8 +76,14 @@ namespace System
 			self.SetRegion (region, animated);
 		}
 
+		/// <summary>
+		/// If the center is Undefined, the map is left unchanged.
+		/// </summary>
 		public static void SetRegion (this MapKit.MKMapView self, SolmeTix.Location center, int zoomLevel, bool animated = true)
 		{
+			if (center.Undefined) {
+				return;
+			}
 			const int MAX_GOOGLE_LEVELS = 28;
 			// Levels above 28 are capped. Level 28 already gives a scale of 2^-8.
 			zoomLevel = Math.Min (zoomLevel, MAX_GOOGLE_LEVELS);
