@@ -159,8 +159,6 @@ namespace UIKit
 			set => _field.SecureTextEntry = value;
 		}
 
-		public bool ShowsCancelButton { get; set; }
-
 		public event EventHandler<UISearchBarTextChangedEventArgs> TextChanged;
 		public event EventHandler SearchButtonClicked;
 		public event EventHandler CancelButtonClicked;
