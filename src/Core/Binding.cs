@@ -49,8 +49,6 @@ namespace SolmeTix
 	/// </summary>
 	internal interface IBindingController
 	{
-		bool NeedUnbind { get; }
-
 		bool TryBind(object view, object frame);
 
 		void Release();
@@ -128,8 +126,6 @@ namespace SolmeTix
 			return _tokenSource.Token;
 		}
 
-		bool IBindingController.NeedUnbind => NeedUnbind;
-
 		bool IBindingController.TryBind(object view, object frame)
 		{
 			View = (TView)view;
@@ -192,7 +188,7 @@ namespace SolmeTix
 				if (!Accepts(type, view, frame))
 					continue;
 				var binder = (IBindingController)Activator.CreateInstance(type, nonPublic: true);
-				if (binder.TryBind(view, frame) && binder.NeedUnbind)
+				if (binder.TryBind(view, frame))
 				{
 					lock (Gate)
 						binding.Binders.Add(binder);

@@ -172,7 +172,7 @@ namespace SolmeTix
 			}
 		}
 
-		public string DisplayText => Text;
+		public virtual string DisplayText => Text;
 
 		public string Hint
 		{
@@ -200,11 +200,13 @@ namespace SolmeTix
 	}
 
 	/// <summary>
-	/// An editor whose value is typed; a new Value is announced as a change of what is shown.
+	/// An editor whose value is typed; DisplayText shows a set Value, and Text while Value is unset.
 	/// </summary>
 	public class ValueEditorFrame<T> : TextEditorFrame
 	{
 		T _value;
+
+		public override string DisplayText => EqualityComparer<T>.Default.Equals(_value, default) ? Text : _value.ToString();
 
 		public T Value
 		{

@@ -165,6 +165,16 @@ namespace SolmeTix.iOS.Tests
 
 			view.BindFrame(null);
 			Assert.Null(view.Image);
+
+			// A load still queued when the view is rebound does not reach it.
+			NSRunLoop.Main.InvokeOnMainThread(() =>
+			{
+				view.BindFrame(WriteImage(Png2x1));
+				view.BindFrame(null);
+			});
+			Assert.True(DispatchQueue.WaitForGlobalQueues(TimeSpan.FromSeconds(5)));
+			App.Flush();
+			Assert.Null(view.Image);
 		}
 
 		[Fact]

@@ -335,6 +335,7 @@ namespace SolmeTix.iOS.Tests
 			Assert.Equal(((DateTime)picker.Date).ToLocalTime(), frame.Value);
 			Assert.False(field.IsFirstResponder);
 			Assert.False(frame.Active);
+			Assert.Equal(frame.Value.ToString(), field.Text);
 		}
 
 		[Fact]
