@@ -159,11 +159,8 @@ namespace SolmeTix
 		
 		bool IScrollManager.IsScrolledToEnd()
 		{
-			var size = View.ContentSize;
-
-			// True only when the offset equals the full content height with zero x; it ignores
-			// view height and insets.
-			return View.ContentOffset == new CGPoint(0, size.Height);
+			// True once the visible bottom edge, less the bottom inset, reaches the content's end.
+			return View.ContentOffset.Y + View.Bounds.Height - View.ContentInset.Bottom >= View.ContentSize.Height;
 		}
 		
 		bool IScrollManager.IsScrolledToStart()

@@ -57,6 +57,9 @@ namespace SolmeTix.iOS.Tests
 		{
 			public Item Item;
 			public bool Selectable = true, Deselectable = true, Highlightable = true;
+			public ItemPositionEnum At => Position;
+			public bool First => FirstInCollection;
+			public bool Last => LastInCollection;
 
 			protected override void InitializeControls()
 			{
@@ -321,6 +324,12 @@ namespace SolmeTix.iOS.Tests
 			Assert.False(scroll.IsScrolledToStart());
 			scroll.ScrollToItem(0, false);
 			Assert.True(scroll.IsScrolledToStart());
+
+			// Ten rows of 20 in a table 100 high: the end is at offset 100.
+			table.SimulateScroll(new CGPoint(0, 90));
+			Assert.False(scroll.IsScrolledToEnd());
+			table.SimulateScroll(new CGPoint(0, 100));
+			Assert.True(scroll.IsScrolledToEnd());
 		}
 
 		[Fact]
@@ -359,6 +368,13 @@ namespace SolmeTix.iOS.Tests
 
 			frame.DataSource = Items(null, null);
 			Assert.Equal("0,1", Tiles(view));
+
+			// Cells learn their place in their section and in the whole collection.
+			frame.DataSource = Items("A", "A", "A", "B", "B");
+			var tiles = view.VisibleCells.Cast<Tile>().ToArray();
+			Assert.Equal(new[] { First, Middle, Last, First, Last }, tiles.Select(x => x.At));
+			Assert.Equal(new[] { true, false, false, false, false }, tiles.Select(x => x.First));
+			Assert.Equal(new[] { false, false, false, false, true }, tiles.Select(x => x.Last));
 			frame.DataSource = null;
 			Assert.False(empty.Hidden);
 		}
@@ -413,7 +429,9 @@ namespace SolmeTix.iOS.Tests
 			scroll.ScrollToOffsetAnimated(120, 0.3f);
 			Assert.Equal(120, (double)view.ContentOffset.Y);
 			Assert.Equal(300, scroll.MaxScrollOffset);
-			scroll.ScrollOffset = scroll.MaxScrollOffset;
+			Assert.False(scroll.IsScrolledToEnd());
+			// The visible bottom reaches the end of the content at offset 200.
+			scroll.ScrollOffset = 200;
 			Assert.True(scroll.IsScrolledToEnd());
 			Assert.False(scroll.IsScrolledToStart());
 		}

@@ -270,8 +270,7 @@ namespace SolmeTix.Presentation.Bindings
 
         bool IScrollManager.IsScrolledToEnd()
         {
-            var contentSize = this.View.ContentSize;
-            return this.View.ContentOffset == new CoreGraphics.CGPoint(contentSize.Width, contentSize.Height);
+            return this.View.ContentOffset.Y + this.View.Bounds.Height - this.View.ContentInset.Bottom >= this.View.ContentSize.Height;
         }
 
         bool IScrollManager.IsScrolledToStart()

@@ -92,6 +92,7 @@ namespace SolmeTix.Presentation.Bindings
             UICollectionViewCell cell = (UICollectionViewCell)CollectionView.DequeueReusableCell(itemType, indexPath);
             FrameBinder.Bind(cell, item);
 
+            (cell as IBindableCell)?.Update(GetItemPosition(indexPath), GetTablePosition(indexPath));
             return cell;
         }
 
