@@ -72,13 +72,13 @@ namespace SolmeTix
             }
             set
             {
-                // The setter only stores the value and raises no event, so subscribers to
-                // NetworkStatusChanged are never invoked here.
+                // Subscribers to NetworkStatusChanged hear of each change of status.
                 if (_networkStatus == value) {
                     return;
                 }
 
                 _networkStatus = value;
+                _networkStatusChanged?.Invoke();
             }
         }
 

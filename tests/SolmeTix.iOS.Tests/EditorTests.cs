@@ -65,6 +65,13 @@ namespace SolmeTix.iOS.Tests
 			field.ResignFirstResponder();
 			Assert.False(frame.Active);
 			Assert.Equal("BOB", field.Text);
+
+			// A composition reaches the frame once it ends, here when another view takes the focus.
+			field.BecomeFirstResponder();
+			field.SimulateTyping(new NSRange(0, 3), "ka", marked: true);
+			Assert.Equal("bob", frame.Text);
+			new UITextField().BecomeFirstResponder();
+			Assert.Equal("ka", frame.Text);
 		}
 
 		[Fact]
@@ -275,7 +282,7 @@ namespace SolmeTix.iOS.Tests
 		}
 
 		[Fact]
-		public void A_picked_date_is_written_back_in_local_time_only_for_a_local_zone_frame_and_the_picker_stays()
+		public void A_picked_date_is_written_back_in_local_time_only_for_a_local_or_unset_zone_frame_and_the_picker_stays()
 		{
 			var frame = new DateTimeFrame { SelectedDate = May6, TimeZone = TimeZoneInfo.Local };
 			var picker = new UIDatePicker();
@@ -292,6 +299,26 @@ namespace SolmeTix.iOS.Tests
 			Assert.Equal(May6.AddHours(9), frame.SelectedDate);
 			Assert.Equal(DateTimeKind.Utc, frame.SelectedDate.Value.Kind);
 			Assert.Same(picked, picker.Date);
+
+			// A frame with no zone is local too: east of UTC, a date field keeps the picked day.
+			var zone = Environment.GetEnvironmentVariable("TZ");
+			Environment.SetEnvironmentVariable("TZ", "Asia/Tokyo");
+			TimeZoneInfo.ClearCachedData();
+			try
+			{
+				var unset = new DateTimeFrame();
+				var field = new UITextField();
+				field.BindFrame(unset);
+				var local = new DateTime(2024, 12, 1, 3, 0, 0, DateTimeKind.Local);
+				((UIDatePicker)field.InputView).SimulatePick((NSDate)local);
+				Assert.Equal(local, unset.SelectedDate);
+				Assert.Equal(local.ToShortDateString(), field.Text);
+			}
+			finally
+			{
+				Environment.SetEnvironmentVariable("TZ", zone);
+				TimeZoneInfo.ClearCachedData();
+			}
 		}
 
 		[Fact]

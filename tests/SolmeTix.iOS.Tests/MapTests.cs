@@ -147,6 +147,14 @@ namespace SolmeTix.iOS.Tests
 			Assert.Equal(new[] { "b", "c" }, Titles(map));
 			Assert.True(first.Disposed);
 
+			// A collection that replaces the items drives the map from then on.
+			var replaced = new ObservableCollection<PushPinFrame> { Pin("Lisbon", 24) };
+			frame.Items = replaced;
+			Assert.Equal(new[] { "Lisbon" }, Titles(map));
+			replaced.Add(Pin("Oslo", 25));
+			App.WaitUntil(() => map.Annotations.Length == 2);
+			Assert.Equal(new[] { "Lisbon", "Oslo" }, Titles(map));
+
 			frame.Items = null;
 			Assert.Empty(map.Annotations);
 		}

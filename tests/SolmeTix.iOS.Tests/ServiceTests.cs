@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Net;
+using System.Threading;
 using System.Threading.Tasks;
 using CoreFoundation;
 using Foundation;
@@ -83,18 +84,23 @@ namespace SolmeTix.iOS.Tests
 		}
 
 		[Fact]
-		public void The_first_listener_while_the_status_is_unknown_starts_monitoring()
+		public void The_first_listener_while_the_status_is_unknown_starts_monitoring_and_hears_each_change_of_status()
 		{
 			NetworkReachability.SimulateFlags(DefaultRoute, 0);
 			var watched = new NetworkService();
 			var unwatched = new NetworkService();
 
-			watched.NetworkStatusChanged += () => { };
-			App.WaitUntil(() => watched.LastKnownNetworkStatus == NetworkStatus.Disconnected);
+			var changes = 0;
+			watched.NetworkStatusChanged += () => Interlocked.Increment(ref changes);
+			App.WaitUntil(() => changes == 1);
+			Assert.Equal(NetworkStatus.Disconnected, watched.LastKnownNetworkStatus);
 			NetworkReachability.SimulateFlags(DefaultRoute, Reachable | IsWWAN);
 
 			Assert.Equal(NetworkStatus.Cellular, watched.LastKnownNetworkStatus);
 			Assert.Equal(NetworkStatus.Unknown, unwatched.LastKnownNetworkStatus);
+			// Only a change of status is heard, not every change of flags.
+			NetworkReachability.SimulateFlags(DefaultRoute, Reachable | IsWWAN | ConnectionRequired);
+			Assert.Equal(2, changes);
 		}
 
 		[Fact]

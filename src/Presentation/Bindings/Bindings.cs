@@ -67,6 +67,7 @@ namespace SolmeTix.Presentation.Bindings
     {
         bool _refreshSheduled = false;
         Dictionary<object, MKAnnotation> _annotations;
+        INotifyCollectionChanged _watchedItems;
         const int MAX_LEVEL = 20;
 
         protected override void Bind()
@@ -82,10 +83,7 @@ namespace SolmeTix.Presentation.Bindings
             // division infinite or NaN.
             Frame.HeightToWidthAspect = (double)(View.Frame.Height / View.Frame.Width);
 
-            if (Frame.Items is INotifyCollectionChanged)
-            {
-                (Frame.Items as INotifyCollectionChanged).CollectionChanged += OnFrameItemsCollectionChanged;
-            }
+            WatchItems(Frame.Items);
 
             // Center is set before zoom because UpdateZoomLevel builds its region from
             // Frame.Center.
@@ -147,10 +145,7 @@ namespace SolmeTix.Presentation.Bindings
             View.DidAddAnnotationViews -= OnDidAddAnnotationViews;
             Frame.PropertyChanged -= OnFramePropertyChanged;
 
-            if (Frame.Items is INotifyCollectionChanged)
-            {
-                (Frame.Items as INotifyCollectionChanged).CollectionChanged -= OnFrameItemsCollectionChanged;
-            }
+            WatchItems(null);
 
             View.RegionChanged -= OnMapRegionChanged;
 
@@ -182,11 +177,29 @@ namespace SolmeTix.Presentation.Bindings
                     UpdateZoomLevel(true);
                     break;
                 case nameof(IListFrame.Items):
+                    WatchItems(Frame.Items);
                     UpdateMapItems();
                     break;
                 case nameof(IMapFrame.ViewPort):
                     View.SetRegion(Frame.ViewPort.TopLeft, Frame.ViewPort.BottomRight, true);
                     break;
+            }
+        }
+
+        /// <summary>
+        /// Moves the CollectionChanged handler from the collection it is on to the given one.
+        /// </summary>
+        void WatchItems(object items)
+        {
+            if (_watchedItems != null)
+            {
+                _watchedItems.CollectionChanged -= OnFrameItemsCollectionChanged;
+            }
+
+            _watchedItems = items as INotifyCollectionChanged;
+            if (_watchedItems != null)
+            {
+                _watchedItems.CollectionChanged += OnFrameItemsCollectionChanged;
             }
         }
 

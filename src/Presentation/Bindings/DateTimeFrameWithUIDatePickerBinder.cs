@@ -41,9 +41,9 @@ namespace SolmeTix.Presentation.Bindings
             // picker while it is being scrolled.
             _blockTimeUpdate = true;
             DateTime? selectedDate = (DateTime) View.Date;
-            // Only a frame in the local zone gets the value converted to local time; any other
-            // zone keeps the value as it came from NSDate.
-            Frame.SelectedDate = Frame.TimeZone == TimeZoneInfo.Local 
+            // A frame in the local zone, or with no zone (the system zone), gets the value
+            // converted to local time; any other zone keeps the value as it came from NSDate.
+            Frame.SelectedDate = Frame.TimeZone == null || Frame.TimeZone == TimeZoneInfo.Local 
                 ? selectedDate?.ToLocalTime() 
                 : selectedDate;
             _blockTimeUpdate = false;

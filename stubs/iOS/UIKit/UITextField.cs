@@ -118,7 +118,12 @@ namespace UIKit
 
 		internal override void DidBecomeFirstResponder() => SendActionForControlEvents(UIControlEvent.EditingDidBegin);
 
-		internal override void DidResignFirstResponder() => SendActionForControlEvents(UIControlEvent.EditingDidEnd);
+		/// <summary>Resigning ends any composition, keeping its text, before EditingDidEnd is sent.</summary>
+		internal override void DidResignFirstResponder()
+		{
+			MarkedTextRange = null;
+			SendActionForControlEvents(UIControlEvent.EditingDidEnd);
+		}
 
 		public UITextPosition BeginningOfDocument => new UITextPosition(0);
 
@@ -152,7 +157,8 @@ namespace UIKit
 		/// Stand-in only: the user types, pastes or deletes. replacement replaces range (UTF-16
 		/// offsets) if ShouldChangeCharacters and the Delegate allow it; the caret then follows the
 		/// insertion and EditingChanged is raised. With marked, the inserted text stays an input-method
-		/// composition (MarkedTextRange) until the next typing. Returns whether the change was made.
+		/// composition (MarkedTextRange) until the next typing or until the field resigns. Returns
+		/// whether the change was made.
 		/// </summary>
 		public bool SimulateTyping(NSRange range, string replacement, bool marked = false)
 		{
