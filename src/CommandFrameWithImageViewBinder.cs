@@ -11,6 +11,8 @@ namespace SolmeTix
 
 		protected override void Bind()
 		{
+			// UIImageView leaves user interaction off by default, and without it no tap arrives.
+			View.UserInteractionEnabled = true;
 			onTap = new UITapGestureRecognizer(OnTapped);
 			View.AddGestureRecognizer(onTap);
 		}

@@ -113,9 +113,8 @@ namespace SolmeTix
                 return NetworkStatus.WiFiDirectConnection;
             }
 
-            // Reachable but neither cellular nor direct on the link local route is reported as
-            // disconnected.
-            return NetworkStatus.Disconnected;
+            // Reachable but neither cellular nor direct on the link local route is ordinary WiFi.
+            return NetworkStatus.WiFi;
         }
     }
 }

@@ -54,6 +54,9 @@ namespace SolmeTix
 
 		void OnOutsideSearchBarTapped()
 		{
+			// A tap inside the search bar itself keeps editing going.
+			if (View.Bounds.Contains(_tap.LocationInView(View)))
+				return;
 			_parent.EndEditing(true);
 		}
 

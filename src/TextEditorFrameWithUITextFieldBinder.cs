@@ -115,6 +115,9 @@ namespace SolmeTix
 			// other code in place.
 			if (View.ShouldReturn == OnViewShouldReturn)
 				View.ShouldReturn = null;
+			// The Done bar calls into the frame, so it goes with the binding.
+			if (Frame.DoneToolbarRequired)
+				DoneToolbarHelper.RemoveDoneToolbar(View);
 
 			base.Unbind();
 		}

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using CoreGraphics;
 using Foundation;
 using UIKit;
@@ -50,7 +51,7 @@ namespace SolmeTix
 			if (Frame is ValueEditorFrame<DateTime>)
 				value = (Frame as ValueEditorFrame<DateTime>).Value;
 			else
-				DateTime.TryParse(Frame.Text, out value);
+				DateTime.TryParse(Frame.Text, CultureInfo.CurrentCulture, DateTimeStyles.AssumeLocal, out value);
 			// An unparsable or empty text gives the default date, which is then shown as the
 			// current time.
 			if ((DateTime)_picker.Date == value)

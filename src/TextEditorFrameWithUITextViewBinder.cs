@@ -65,6 +65,8 @@ namespace SolmeTix
 			View.ShouldChangeText = null;
 			View.Started -= OnEditingStarted;
 			View.Ended -= OnEditingEnded;
+			if (Frame.DoneToolbarRequired)
+				DoneToolbarHelper.RemoveDoneToolbar(View);
 			base.Unbind();
 		}
 

@@ -20,8 +20,8 @@ namespace SolmeTix
         }
 
         /// <summary>
-        /// Levels are shifted down one step: Debug logs at Default, Info at Debug, and both Warning
-        /// and Failure at Info.
+        /// Debug and Info log at their own levels, as Debug() and Info() do; Warning and Failure
+        /// both log at Info.
         /// </summary>
         public void Message(string message, LogMessageType messageType)
         {
@@ -31,12 +31,12 @@ namespace SolmeTix
                 {
                     case LogMessageType.Debug:
                     {
-                        OSLog.Default.Log(OSLogLevel.Default, message);
+                        OSLog.Default.Log(OSLogLevel.Debug, message);
                         break;
                     }
                     case LogMessageType.Info:
                     {
-                        OSLog.Default.Log(OSLogLevel.Debug, message ?? "");
+                        OSLog.Default.Log(OSLogLevel.Info, message ?? "");
                         break;
                     }
                     case LogMessageType.Warning:

@@ -129,6 +129,7 @@ namespace SolmeTix
 		Disconnected,
 		Cellular,
 		WiFiDirectConnection,
+		WiFi,
 	}
 
 	public interface INetworkService

@@ -155,9 +155,9 @@ namespace SolmeTix.iOS.Tests
 		[Fact]
 		public void A_tap_in_the_root_view_ends_search_bar_editing_until_the_bar_is_unbound()
 		{
-			var root = new UIView();
-			var panel = new UIView();
-			var bar = new UISearchBar();
+			var root = new UIView(new CGRect(0, 0, 320, 480));
+			var panel = new UIView(new CGRect(0, 100, 320, 200));
+			var bar = new UISearchBar { Frame = new CGRect(0, 10, 320, 44) };
 			root.AddSubview(panel);
 			panel.AddSubview(bar);
 			var frame = new TextEditorFrame();
@@ -165,7 +165,10 @@ namespace SolmeTix.iOS.Tests
 
 			bar.BecomeFirstResponder();
 			Assert.True(frame.Active);
-			root.GestureRecognizers.Single().SimulateRecognition();
+			// A tap on the bar itself (window y 110 to 154) keeps editing.
+			root.GestureRecognizers.Single().SimulateRecognition(new CGPoint(160, 130));
+			Assert.True(bar.IsFirstResponder);
+			root.GestureRecognizers.Single().SimulateRecognition(new CGPoint(160, 300));
 			Assert.False(bar.IsFirstResponder);
 			Assert.False(frame.Active);
 
@@ -333,7 +336,7 @@ namespace SolmeTix.iOS.Tests
 
 			var text = new TextEditorFrame { Text = May6.ToShortDateString() };
 			DateField(out picker).BindFrame(text);
-			Assert.Equal((NSDate)new DateTime(2024, 5, 6), picker.Date);
+			Assert.Equal((NSDate)new DateTime(2024, 5, 6, 0, 0, 0, DateTimeKind.Local), picker.Date);
 			picker.SimulatePick((NSDate)May6.AddDays(30));
 			Assert.Equal(May6.AddDays(30).ToLocalTime().ToShortDateString(), text.Text);
 

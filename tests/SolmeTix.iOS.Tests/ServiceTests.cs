@@ -79,6 +79,7 @@ namespace SolmeTix.iOS.Tests
 
 			Assert.Equal(NetworkStatus.Disconnected, StatusFor(ConnectionRequired, IsDirect));
 			Assert.Equal(NetworkStatus.WiFiDirectConnection, StatusFor(Reachable, Reachable | IsDirect));
+			Assert.Equal(NetworkStatus.WiFi, StatusFor(Reachable, Reachable));
 			Assert.Equal(NetworkStatus.Unknown, StatusFor(Reachable, null));
 			Assert.Equal(NetworkStatus.Unknown, StatusFor(null, IsDirect));
 		}
@@ -129,7 +130,7 @@ namespace SolmeTix.iOS.Tests
 
 			Assert.Equal(new[]
 			{
-				(OSLogLevel.Default, "m"), (OSLogLevel.Default, "Debug"), (OSLogLevel.Debug, "Info"), (OSLogLevel.Info, "Warning"),
+				(OSLogLevel.Default, "m"), (OSLogLevel.Debug, "Debug"), (OSLogLevel.Info, "Info"), (OSLogLevel.Info, "Warning"),
 				(OSLogLevel.Info, "WARNING: Failure"), (OSLogLevel.Error, "Error"), (OSLogLevel.Fault, "Assert"),
 				(OSLogLevel.Fault, "Unexpected message type"), (OSLogLevel.Debug, "d"), (OSLogLevel.Info, "i"),
 				(OSLogLevel.Info, "WARNING: w"), (OSLogLevel.Fault, "a"),

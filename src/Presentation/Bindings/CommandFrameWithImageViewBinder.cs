@@ -10,7 +10,8 @@ namespace SolmeTix.Presentation.Bindings
 		protected override void Bind ()
 		{
 			// Taps only arrive if user interaction is enabled on the view; UIImageView leaves it
-			// off by default.
+			// off by default, so it is turned on here.
+			View.UserInteractionEnabled = true;
 			onTap = new UITapGestureRecognizer (OnTapped);
 			View.AddGestureRecognizer (onTap);
 		}

@@ -1,5 +1,6 @@
 using SolmeTix.Presentation.Frames;
 using System;
+using System.Globalization;
 using Foundation;
 using UIKit;
 
@@ -51,7 +52,7 @@ namespace SolmeTix.Presentation.Bindings
             }
             else
             {
-                DateTime.TryParse(Frame.Text, out date);
+                DateTime.TryParse(Frame.Text, CultureInfo.CurrentCulture, DateTimeStyles.AssumeLocal, out date);
             }
 
             if ((DateTime)_picker.Date == date)

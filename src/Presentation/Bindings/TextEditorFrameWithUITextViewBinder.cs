@@ -12,6 +12,8 @@ namespace SolmeTix.Presentation.Bindings
     /// </summary>
     internal class TextEditorFrameWithUITextViewBinder : BindingController<UITextView, ITextEditorFrame>
     {
+        UITextViewCondition _shouldBeginEditing, _shouldEndEditing;
+
         protected override void Bind()
         {
             // Runs before the frame subscription, so any Active change it makes raises no focus
@@ -28,16 +30,16 @@ namespace SolmeTix.Presentation.Bindings
             View.Changed += OnViewTextChanged;
 
             // Focus handlers are only installed when none is assigned, so a handler set elsewhere
-            // is kept.
+            // is kept; Unbind removes only its own.
             if (View.ShouldBeginEditing == null)
-                View.ShouldBeginEditing = x =>
+                View.ShouldBeginEditing = _shouldBeginEditing = x =>
                 {
                     Frame.Active = true;
                     return true;
                 };
 
             if (View.ShouldEndEditing == null)
-                View.ShouldEndEditing = x =>
+                View.ShouldEndEditing = _shouldEndEditing = x =>
                 {
                     Frame.Active = false;
                     return true;
@@ -52,6 +54,10 @@ namespace SolmeTix.Presentation.Bindings
             Frame.PropertyChanged -= OnFramePropertyChanged;
             View.Changed -= OnViewTextChanged;
             View.ShouldChangeText = null;
+            if (View.ShouldBeginEditing == _shouldBeginEditing)
+                View.ShouldBeginEditing = null;
+            if (View.ShouldEndEditing == _shouldEndEditing)
+                View.ShouldEndEditing = null;
 
             View.Started -= OnEditingStarted;
             View.Ended -= OnEditingEnded;

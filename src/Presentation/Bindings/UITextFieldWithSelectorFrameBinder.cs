@@ -28,8 +28,9 @@ namespace SolmeTix.Presentation.Bindings
             View.EditingDidEnd += OnEditingDidEnd;
             View.ShouldReturn = OnViewShouldReturn;
             View.InputView = _pickerView;
-            // This delegate refuses every typed change, so text only comes from the frame.
-            View.Delegate = new SelectorTextFieldDelegate();
+            // This delegate refuses every typed change, so text only comes from the frame. It
+            // replaces the delegate behind ShouldReturn, so it passes the return key on itself.
+            View.Delegate = new SelectorTextFieldDelegate { ShouldReturnHandler = OnViewShouldReturn };
             if (Frame.DisplayHint != null)
                 UpdateHint();
             UpdateViewText();
@@ -45,6 +46,8 @@ namespace SolmeTix.Presentation.Bindings
             View.EditingDidBegin            -= OnEditingDidBegin;
             View.EditingDidEnd              -= OnEditingDidEnd;
             View.Delegate = null;
+            if (((IEditorFrame)Frame).DoneToolbarRequired)
+                View.RemoveDoneToolbar();
             base.Unbind();
         }
 
@@ -223,10 +226,16 @@ namespace SolmeTix.Presentation.Bindings
     }
 
     /// <summary>
-    /// Rejects every typed, pasted or deleted character in the field.
+    /// Rejects every typed, pasted or deleted character in the field, and hands the return key to
+    /// the binder.
     /// </summary>
     class SelectorTextFieldDelegate : NSObject, IUITextFieldDelegate
     {
+        public UITextFieldCondition ShouldReturnHandler;
+
+        [Export("textFieldShouldReturn:")]
+        public bool ShouldReturn(UITextField textField) => ShouldReturnHandler?.Invoke(textField) ?? true;
+
         [Export("textField:shouldChangeCharactersInRange:replacementString:")]
         public bool ShouldChangeCharacters(UITextField textField, NSRange range, string replacementString)
         {

@@ -28,9 +28,13 @@ namespace Foundation
 		public static explicit operator DateTime(NSDate d)
 			=> ReferenceDate.AddTicks((long)Math.Round(d.SecondsSinceReferenceDate * TimeSpan.TicksPerSecond));
 
-		/// <summary>Local and Unspecified kinds are both taken as local time.</summary>
+		/// <summary>Local or UTC; an Unspecified kind throws, as in the SDK.</summary>
 		public static explicit operator NSDate(DateTime dt)
-			=> new NSDate((dt.ToUniversalTime() - ReferenceDate).Ticks / (double)TimeSpan.TicksPerSecond);
+		{
+			if (dt.Kind == DateTimeKind.Unspecified)
+				throw new ArgumentException("DateTime.Kind must be DateTimeKind.Local or DateTimeKind.Utc", nameof(dt));
+			return new NSDate((dt.ToUniversalTime() - ReferenceDate).Ticks / (double)TimeSpan.TicksPerSecond);
+		}
 
 		public override bool Equals(object obj) => obj is NSDate other && other.SecondsSinceReferenceDate == SecondsSinceReferenceDate;
 

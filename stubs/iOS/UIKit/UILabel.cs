@@ -61,17 +61,20 @@ namespace UIKit
 		public nfloat PreferredMaxLayoutWidth { get; set; }
 	}
 
+	/// <summary>User interaction is off by default, as in UIKit.</summary>
 	public class UIImageView : UIView
 	{
 		public UIImageView()
 		{
+			UserInteractionEnabled = false;
 		}
 
 		public UIImageView(CGRect frame) : base(frame)
 		{
+			UserInteractionEnabled = false;
 		}
 
-		public UIImageView(UIImage image)
+		public UIImageView(UIImage image) : this()
 		{
 			Image = image;
 		}

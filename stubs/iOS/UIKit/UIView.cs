@@ -291,11 +291,22 @@ namespace UIKit
 		/// <summary>Stand-in only: where the simulated touch lands, in window coordinates.</summary>
 		public CGPoint Location { get; set; }
 
-		public CGPoint LocationInView(UIView view) => Location;
+		/// <summary>The touch in the view's own coordinates: the window point less the frame origins
+		/// of the view and its superviews.</summary>
+		public CGPoint LocationInView(UIView view)
+		{
+			var point = Location;
+			for (var v = view; v != null; v = v.Superview)
+				point = new CGPoint(point.X - v.Frame.X, point.Y - v.Frame.Y);
+			return point;
+		}
 
-		/// <summary>Stand-in only: the user performs the gesture at the given point.</summary>
+		/// <summary>Stand-in only: the user performs the gesture at the given point; a view with user
+		/// interaction off receives no touches, so nothing is recognized there.</summary>
 		public void SimulateRecognition(CGPoint location = default)
 		{
+			if (View != null && !View.UserInteractionEnabled)
+				return;
 			Location = location;
 			OnRecognized();
 			foreach (var target in _targets.ToArray())
