@@ -37,9 +37,9 @@ namespace SolmeTix
                 // queue, because UIKit views must be touched there.
                 DispatchQueue.GetGlobalQueue(DispatchQueuePriority.Default).DispatchAsync(delegate() {
                     DispatchQueue.MainQueue.DispatchAsync(delegate() {
-                        // By the time the deferred block runs the binder may have been unbound, so
-                        // a missing view is skipped.
-                        if (View == null)
+                        // By the time the deferred block runs the binder may have been unbound, or
+                        // the Uri cleared (which already cleared the image), so both are skipped.
+                        if (View == null || Frame.Uri == null)
                             return;
 
                         View.Image = UIImage.FromFile(Frame.Uri);

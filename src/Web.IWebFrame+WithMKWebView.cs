@@ -96,9 +96,9 @@ namespace SolmeTix
 
         void OnLoadError(object sender, UIWebErrorArgs e)
         {
-            // The failing URL is read from the error's user info and must be present, or this call
-            // throws.
-            Frame.PageLoadingFailed(new Uri(e.Error.UserInfo["NSErrorFailingURLStringKey"].ToString()),
+            // The failing URL is read from the error's user info; an error without it reports no URL.
+            var failingUrl = e.Error.UserInfo["NSErrorFailingURLStringKey"]?.ToString();
+            Frame.PageLoadingFailed(failingUrl == null ? null : new Uri(failingUrl),
                                                new Exception(e.Error.LocalizedFailureReason + ". " +
                                                              e.Error.LocalizedDescription));
         }
@@ -136,7 +136,7 @@ namespace SolmeTix
         bool IWebManager.CanGoForward() => View.CanGoForward;
 
         Task<string> IWebManager.EvaluateJavascript(string javascript)
-            => View.EvaluateJavaScriptAsync(javascript).ContinueWith(task => task.Result.ToString());
+            => View.EvaluateJavaScriptAsync(javascript).ContinueWith(task => task.Result?.ToString());
         
 
         string IWebManager.GetPageTitle() => View.Title;
@@ -166,10 +166,11 @@ namespace SolmeTix
 
             public override void DecidePolicy(WKWebView webView, WKNavigationResponse navigationResponse, Action<WKNavigationResponsePolicy> decisionHandler)
             {
-                // Responses that are not HTTP are cancelled.
+                // Responses that are not HTTP (HTML strings, local files) carry no cookies to copy
+                // and are allowed at once.
                 if (!(navigationResponse.Response is NSHttpUrlResponse))
                 {
-                    decisionHandler?.Invoke(WKNavigationResponsePolicy.Cancel);
+                    decisionHandler?.Invoke(WKNavigationResponsePolicy.Allow);
                     return;
                 }
 
@@ -189,6 +190,14 @@ namespace SolmeTix
             }
 
             public override void DidFailNavigation(WKWebView webView, WKNavigation navigation, NSError error)
+            {
+                _binder.OnLoadError(this, new UIWebErrorArgs(error));
+            }
+
+            /// <summary>
+            /// A load that fails before commit, such as an unreachable host, is reported the same way.
+            /// </summary>
+            public override void DidFailProvisionalNavigation(WKWebView webView, WKNavigation navigation, NSError error)
             {
                 _binder.OnLoadError(this, new UIWebErrorArgs(error));
             }

@@ -26,9 +26,9 @@ namespace SolmeTix
 
             public override void DecidePolicy(WKWebView webView, WKNavigationResponse navigationResponse, Action<WKNavigationResponsePolicy> decisionHandler)
             {
-                // Only HTTP responses are allowed; any other response type is cancelled. For HTTP,
-                // the web view's cookies are copied into the shared store so later native requests
-                // see them.
+                // For HTTP responses the web view's cookies are copied into the shared store so later
+                // native requests see them; other responses (HTML strings, local files) are allowed
+                // at once.
                 if (navigationResponse.Response is NSHttpUrlResponse)
                 {
                     webView.Configuration.WebsiteDataStore.HttpCookieStore.GetAllCookies((cookies) =>
@@ -41,7 +41,7 @@ namespace SolmeTix
                 }
                 else
                 {
-                    decisionHandler?.Invoke(WKNavigationResponsePolicy.Cancel);
+                    decisionHandler?.Invoke(WKNavigationResponsePolicy.Allow);
                     return;
                 }
                 // Allow is sent without waiting for the cookie copy, so the shared store may lag
@@ -55,6 +55,12 @@ namespace SolmeTix
             }
 
             public override void DidFailNavigation(WKWebView webView, WKNavigation navigation, NSError error)
+            {
+                _binder.OnLoadError(this, new UIWebErrorArgs(error));
+            }
+
+            // A load that fails before commit, such as an unreachable host, is reported the same way.
+            public override void DidFailProvisionalNavigation(WKWebView webView, WKNavigation navigation, NSError error)
             {
                 _binder.OnLoadError(this, new UIWebErrorArgs(error));
             }
@@ -165,8 +171,10 @@ namespace SolmeTix
         private void OnLoadError(object sender, UIWebErrorArgs e)
         {
             // The failing address is read from the error's user info under the
-            // NSErrorFailingURLStringKey key; reason and description are joined with ". ".
-            Frame.PageLoadingFailed(new Uri(((NSObject)e.Error.UserInfo["NSErrorFailingURLStringKey"]).ToString()),
+            // NSErrorFailingURLStringKey key (an error without it reports no address); reason and
+            // description are joined with ". ".
+            var failingUrl = ((NSObject)e.Error.UserInfo["NSErrorFailingURLStringKey"])?.ToString();
+            Frame.PageLoadingFailed(failingUrl == null ? null : new Uri(failingUrl),
                 new Exception(e.Error.LocalizedFailureReason+". "+e.Error.LocalizedDescription));
         }
 
@@ -216,11 +224,11 @@ namespace SolmeTix
 
         Task<string> IWebManager.EvaluateJavascript(string javascript)
         {
-            // The script result is converted with ToString; a faulted script rethrows when Result
-            // is read.
+            // The script result is converted with ToString (a script with no value gives null); a
+            // faulted script rethrows when Result is read.
             return View.EvaluateJavaScriptAsync(javascript).ContinueWith((task) =>
            {
-               return task.Result.ToString();
+               return task.Result?.ToString();
            });
         }
 

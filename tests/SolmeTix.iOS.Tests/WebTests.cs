@@ -129,7 +129,7 @@ namespace SolmeTix.iOS.Tests
 		}
 
 		[Fact]
-		public void Failures_report_the_url_and_reason_and_other_responses_are_cancelled()
+		public void Failures_report_the_url_and_reason_and_pages_not_served_over_http_load()
 		{
 			var view = new WKWebView();
 			var frame = Frame("missing");
@@ -141,11 +141,13 @@ namespace SolmeTix.iOS.Tests
 			frame.Url = new Uri(Site + "secret");
 			Until($"failed {Site}secret Unauthorized. The server answered HTTP 401.");
 
+			// WebKit may report an error without the failing URL.
+			view.NavigationDelegate.DidFailNavigation(view, null, new NSError("cancelled"));
+			Assert.Equal("failed  . cancelled", _events.Last());
+
 			frame.Url = new Uri("about:blank");
-			App.Flush();
-			Assert.Equal(2, _events.Count);
-			Assert.Null(view.Url);
-			Assert.False(view.IsLoading);
+			Until("finished about:blank");
+			Assert.Equal("about:blank", view.Url.AbsoluteString);
 		}
 
 		[Fact]

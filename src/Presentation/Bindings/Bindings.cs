@@ -44,7 +44,7 @@ namespace SolmeTix.Presentation.Bindings
 
         void OnFramePropertyChanged(object sender, PropertyChangedEventArgs args)
         {
-            if (args.PropertyName == "Url")
+            if (args.PropertyName == nameof(IUriImageFrame.Uri))
             {
                 UpdateSource();
             }
@@ -312,6 +312,10 @@ namespace SolmeTix.Presentation.Bindings
                     return;
                 }
                 View.RemoveAnnotations(_annotations.Values.ToArray());
+                foreach (var item in _annotations.Values)
+                {
+                    item.Dispose();
+                }
                 _annotations.Clear();
             }
             else

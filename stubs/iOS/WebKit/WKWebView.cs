@@ -57,13 +57,17 @@ namespace WebKit
 		{
 		}
 
+		public virtual void DidFailProvisionalNavigation(WKWebView webView, WKNavigation navigation, NSError error)
+		{
+		}
+
 		public virtual void DidReceiveAuthenticationChallenge(WKWebView webView, NSUrlAuthenticationChallenge challenge, Action<NSUrlSessionAuthChallengeDisposition, NSUrlCredential> completionHandler) =>
 			completionHandler(NSUrlSessionAuthChallengeDisposition.PerformDefaultHandling, null);
 	}
 
 	/// <summary>
 	/// Each load runs later on the main thread, in UIKit's order: the page is fetched, the delegate decides
-	/// on the response, then the page is committed (Url, history, document) and finished, or the load fails.
+	/// on the response, then the page is committed (Url, history, document) and finished, or the load fails before commit.
 	/// Scripts run with Jint against the page's AngleSharp document.
 	/// </summary>
 	public class WKWebView : UIView
@@ -111,9 +115,7 @@ namespace WebKit
 		public NSUrl LoadedBaseUrl { get; private set; }
 
 		/// <summary>
-		/// The binders cancel any response that is not HTTP, yet expect HTML content to load and be read
-		/// back. So HTML handed in by the app is answered like a page served with status 200 from its base
-		/// URL (about:blank without one); only LoadRequest reports the response of what it really fetched.
+		/// The HTML is answered with a plain (not HTTP) response for its base URL, about:blank without one.
 		/// </summary>
 		public WKNavigation LoadHtmlString(string htmlString, NSUrl baseUrl)
 		{
@@ -185,14 +187,14 @@ namespace WebKit
 				return;
 			var navigationDelegate = NavigationDelegate;
 			var html = page.Html;
-			NSUrlResponse response = new NSHttpUrlResponse(page.Url, 200);
+			var response = new NSUrlResponse(page.Url);
 			NSError error = null;
 			if (html == null)
 				(response, html, error) = Fetch(page.Url, navigationDelegate);
 			if (error != null)
 			{
 				_loading = null;
-				navigationDelegate?.DidFailNavigation(this, navigation, error);
+				navigationDelegate?.DidFailProvisionalNavigation(this, navigation, error);
 				return;
 			}
 			void Decide(WKNavigationResponsePolicy policy)
