@@ -101,9 +101,9 @@ namespace SolmeTix
 		{
 			return position switch {
 				ScrollPosition.None => UICollectionViewScrollPosition.None,
-				ScrollPosition.Start => UICollectionViewScrollPosition.Top | UICollectionViewScrollPosition.Right,
+				ScrollPosition.Start => UICollectionViewScrollPosition.Top | UICollectionViewScrollPosition.Left,
 				ScrollPosition.Center => UICollectionViewScrollPosition.CenteredVertically | UICollectionViewScrollPosition.CenteredHorizontally,
-				ScrollPosition.End => UICollectionViewScrollPosition.Bottom | UICollectionViewScrollPosition.Left,
+				ScrollPosition.End => UICollectionViewScrollPosition.Bottom | UICollectionViewScrollPosition.Right,
 				_ => UICollectionViewScrollPosition.None
 			};
 		}
@@ -125,10 +125,13 @@ namespace SolmeTix
 		}
 		
 		/// <summary>
-		/// Unlike the item overload, this assumes an adapter exists and passes the index unchecked.
+		/// Like the item overload, this does nothing without an adapter; the index is passed unchecked.
 		/// </summary>
 		void IScrollManager.ScrollToItem(int index, ScrollPosition position, bool animated)
 		{
+			if (_adapter == null)
+				return;
+
 			View.ScrollToItem(
 				_adapter!.GetIndexPathForItemIndex(index),
 				Convert(position),
@@ -196,8 +199,8 @@ namespace SolmeTix
 
 		float IScrollManager.MaxScrollOffset
 		{
-			// Reports content height, not content height minus the visible height.
-			get => (float)View.ContentSize.Height;
+			// The offset at which the visible bottom, less the bottom inset, meets the content's end.
+			get => (float)(View.ContentSize.Height + View.ContentInset.Bottom - View.Bounds.Height);
 		}
 	}
 }

@@ -94,6 +94,7 @@ namespace SolmeTix
 			// Walks backwards so cells are detached from last to first.
 			for (int i = _bindedViews.Count - 1; i >= 0; i--)
 				CleanCell(_bindedViews[i]);
+			_bindedViews.Clear();
 		}
 
 		private void BindAndAddCell(object item, string type, int position, int count)

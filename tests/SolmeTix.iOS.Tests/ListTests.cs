@@ -120,6 +120,12 @@ namespace SolmeTix.iOS.Tests
 			public void Loaded() => NextPageLoaded?.Invoke(true);
 		}
 
+		/// <summary>An app's list frame whose data source is null.</summary>
+		class LooseList : ListFrame<Item>, IDataSourceProvider
+		{
+			System.Collections.IEnumerable IDataSourceProvider.DataSource => null;
+		}
+
 		class CustomSource : UITableViewSource, ITableViewSourceProvider
 		{
 			public UITableViewSource CreateSource(IListFrame frame, UITableView view) => this;
@@ -217,9 +223,12 @@ namespace SolmeTix.iOS.Tests
 			Assert.Equal(new[] { P(1, 0) }, table.IndexPathsForSelectedRows);
 			frame.SelectedItemsIndexes = new[] { 3 };
 			Assert.Empty(frame.SelectedItemsIndexes);
-			Assert.Empty(table.IndexPathsForSelectedRows);
+			Assert.Null(table.IndexPathsForSelectedRows);
 
+			// From no selected row (UIKit's null), and an index with no row is passed over.
 			table.AllowsMultipleSelection = true;
+			frame.SelectedItemsIndexes = new[] { 0, 7 };
+			Assert.Equal(new[] { P(0, 0) }, table.IndexPathsForSelectedRows);
 			frame.SelectedItemsIndexes = new[] { 0, 2 };
 			Assert.Equal(new[] { P(0, 0), P(0, 1) }, table.IndexPathsForSelectedRows);
 			table.SimulateRowTap(P(1, 0));
@@ -228,7 +237,7 @@ namespace SolmeTix.iOS.Tests
 			Assert.Equal(new[] { 2, 1 }, frame.SelectedItemsIndexes);
 			Assert.Equal(new[] { P(0, 1), P(1, 0) }, table.IndexPathsForSelectedRows);
 			frame.SelectedItemsIndexes = new int[0];
-			Assert.Empty(table.IndexPathsForSelectedRows);
+			Assert.Null(table.IndexPathsForSelectedRows);
 		}
 
 		[Fact]
@@ -349,6 +358,7 @@ namespace SolmeTix.iOS.Tests
 			var scroll = frame.As<Presentation.Managers.IScrollManager>();
 			Assert.Empty(scroll.GetVisibleItems());
 			Assert.False(scroll.IsItemVisible(items[0]));
+			scroll.ScrollToItem(0, false);
 		}
 
 		[Fact]
@@ -377,6 +387,12 @@ namespace SolmeTix.iOS.Tests
 			Assert.Equal(new[] { false, false, false, false, true }, tiles.Select(x => x.Last));
 			frame.DataSource = null;
 			Assert.False(empty.Hidden);
+
+			// An app's frame may have no data source at all: the collection shows nothing.
+			var loose = new LooseList();
+			view.BindFrame(loose);
+			loose.DataSource = Items("A");
+			Assert.Empty(view.VisibleCells);
 		}
 
 		[Fact]
@@ -428,7 +444,7 @@ namespace SolmeTix.iOS.Tests
 
 			scroll.ScrollToOffsetAnimated(120, 0.3f);
 			Assert.Equal(120, (double)view.ContentOffset.Y);
-			Assert.Equal(300, scroll.MaxScrollOffset);
+			Assert.Equal(200, scroll.MaxScrollOffset);
 			Assert.False(scroll.IsScrolledToEnd());
 			// The visible bottom reaches the end of the content at offset 200.
 			scroll.ScrollOffset = 200;
@@ -456,12 +472,17 @@ namespace SolmeTix.iOS.Tests
 			items.RemoveAt(0);
 			Assert.Equal(new[] { "s2", "s3" }, Cells(stack).Select(x => x.Text));
 			Assert.All(cells, x => Assert.Null(x.Superview ?? x.GetBindedFrame()));
+			// A cell the stack has let go of is left alone by later rebuilds.
+			var panel = new UIView();
+			panel.AddSubview(cells[0]);
+			cells[0].BindFrame("kept");
 
 			frame.DataSource = new[] { "s4" };
 			var single = Cells(stack).Single();
 			Assert.Equal(("s4", SingleItem, SingleItem), (single.Text, single.At.Item1, single.At.Item2));
 			items.Add("s5");
 			Assert.Same(single, Cells(stack).Single());
+			Assert.Equal((panel, "kept"), (cells[0].Superview, cells[0].GetBindedFrame()));
 		}
 
 		[Fact]

@@ -138,7 +138,8 @@ namespace SolmeTix.Presentation.Bindings
         {
 			if (!this.View.AllowsMultipleSelection) return;
             
-            var selectedPaths = this.View.IndexPathsForSelectedRows;
+            // UIKit gives null rather than an empty array when no row is selected.
+            var selectedPaths = this.View.IndexPathsForSelectedRows ?? new NSIndexPath[0];
             // An empty or null selection clears every row that the table currently reports as
             // selected.
             if (this.Frame.SelectedItemsIndexes == null || this.Frame.SelectedItemsIndexes.Length == 0)
@@ -153,10 +154,14 @@ namespace SolmeTix.Presentation.Bindings
 				return;
 
             // One path is built per selected item index, in order. For example, indexes [2, 5]
-            // give the paths of items 2 and 5, provided the adapter maps both.
+            // give the paths of items 2 and 5; an index the adapter has no row for is left out.
             var paths = new List<NSIndexPath>();
             for (var i = 0; i < this.Frame.SelectedItemsIndexes.Length; i++)
-                paths.Add(adapter.GetIndexPathForItemIndex(this.Frame.SelectedItemsIndexes[i]));
+            {
+                var path = adapter.GetIndexPathForItemIndex(this.Frame.SelectedItemsIndexes[i]);
+                if (path != null)
+                    paths.Add(path);
+            }
 
             // Rows that are selected but not wanted are deselected. Rows that are already selected
             // are dropped from the list, so only the remaining paths get SelectRow below.
@@ -242,6 +247,9 @@ namespace SolmeTix.Presentation.Bindings
 
         void IScrollManager.ScrollToItem(int index, bool animated)
         {
+            if (_adapter == null)
+                return;
+
             this.View.ScrollToRow(_adapter.GetIndexPathForItemIndex(index), UITableViewScrollPosition.None, animated);
         }
 

@@ -45,9 +45,9 @@ namespace SolmeTix.Presentation.Bindings
 
         public void Refresh()
         {
-            // Takes a fresh copy of the frame's items, then rebuilds the sections and paths before
-            // reloading the view.
-            _dataSource = new List<object>(_frame.DataSource.Cast<object>());
+            // Takes a fresh copy of the frame's items (none for a null data source, as in the
+            // constructor), then rebuilds the sections and paths before reloading the view.
+            _dataSource = new List<object>(_frame.DataSource == null ? Enumerable.Empty<object>() : _frame.DataSource.Cast<object>());
             _sections.Clear();
             CollectSections();
             CollectionView.ReloadData();

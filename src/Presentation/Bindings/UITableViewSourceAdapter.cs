@@ -206,7 +206,7 @@ namespace SolmeTix.Presentation.Bindings
 
 			if (_skipHeightCalculation)
 			{
-				return tableView.SectionFooterHeight;
+				return kind == UICollectionElementKindSection.Header ? tableView.SectionHeaderHeight : tableView.SectionFooterHeight;
 			}
 
 			var category = GetSectionCategory((int)section);
@@ -539,7 +539,7 @@ namespace SolmeTix.Presentation.Bindings
 					return;
 				}
 
-				if (IsAnimating)
+				if (IsAnimating || willDecelerate)
 				{
 					return;
 				}

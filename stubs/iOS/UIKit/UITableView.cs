@@ -113,10 +113,10 @@ namespace UIKit
 
 		public NSIndexPath[] IndexPathsForVisibleRows => Sorted(_cells.Keys);
 
-		public NSIndexPath IndexPathForSelectedRow => IndexPathsForSelectedRows.FirstOrDefault();
+		public NSIndexPath IndexPathForSelectedRow => IndexPathsForSelectedRows?.FirstOrDefault();
 
-		/// <summary>Empty, never null, when nothing is selected (UIKit returns nil; the code relies on an array).</summary>
-		public NSIndexPath[] IndexPathsForSelectedRows => Sorted(_selected);
+		/// <summary>Null when nothing is selected, as UIKit returns nil.</summary>
+		public NSIndexPath[] IndexPathsForSelectedRows => _selected.Count == 0 ? null : Sorted(_selected);
 
 		public void RegisterClassForCellReuse(Type cellType, string reuseIdentifier) =>
 			_cellQueue.Register(cellType, reuseIdentifier);
