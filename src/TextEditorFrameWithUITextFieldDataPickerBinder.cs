@@ -1,5 +1,4 @@
 using System;
-using System.Globalization;
 using CoreGraphics;
 using Foundation;
 using UIKit;
@@ -51,13 +50,16 @@ namespace SolmeTix
 			if (Frame is ValueEditorFrame<DateTime>)
 				value = (Frame as ValueEditorFrame<DateTime>).Value;
 			else
-				DateTime.TryParse(Frame.Text, CultureInfo.CurrentCulture, DateTimeStyles.AssumeLocal, out value);
+				DateTime.TryParse(Frame.Text, out value);
 			// An unparsable or empty text gives the default date, which is then shown as the
 			// current time.
 			if ((DateTime)_picker.Date == value)
 				return;
 			if (value == default(DateTime))
 				value = DateTime.Now;
+			// A parsed text or an app's date may carry no kind, which NSDate refuses: it is local.
+			if (value.Kind == DateTimeKind.Unspecified)
+				value = DateTime.SpecifyKind(value, DateTimeKind.Local);
 			_picker.Date = (NSDate)value;
 		}
 

@@ -340,6 +340,9 @@ namespace SolmeTix.iOS.Tests
 			picker.SimulatePick((NSDate)May6.AddDays(30));
 			Assert.Equal(May6.AddDays(30).ToLocalTime().ToShortDateString(), text.Text);
 
+			DateField(out picker).BindFrame(new ValueEditorFrame<DateTime> { Value = new DateTime(2024, 5, 7) });
+			Assert.Equal((NSDate)new DateTime(2024, 5, 7, 0, 0, 0, DateTimeKind.Local), picker.Date);
+
 			DateField(out picker).BindFrame(new ValueEditorFrame<DateTime>());
 			Assert.InRange(((DateTime)picker.Date - DateTime.UtcNow).Duration(), TimeSpan.Zero, TimeSpan.FromMinutes(1));
 		}

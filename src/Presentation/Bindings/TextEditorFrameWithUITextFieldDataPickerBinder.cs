@@ -1,6 +1,5 @@
 using SolmeTix.Presentation.Frames;
 using System;
-using System.Globalization;
 using Foundation;
 using UIKit;
 
@@ -52,7 +51,7 @@ namespace SolmeTix.Presentation.Bindings
             }
             else
             {
-                DateTime.TryParse(Frame.Text, CultureInfo.CurrentCulture, DateTimeStyles.AssumeLocal, out date);
+                DateTime.TryParse(Frame.Text, out date);
             }
 
             if ((DateTime)_picker.Date == date)
@@ -61,6 +60,9 @@ namespace SolmeTix.Presentation.Bindings
             // above runs first.
             if (date == default(DateTime))
                 date = DateTime.Now;
+            // A parsed text or an app's date may carry no kind, which NSDate refuses: it is local.
+            if (date.Kind == DateTimeKind.Unspecified)
+                date = DateTime.SpecifyKind(date, DateTimeKind.Local);
             _picker.Date = (NSDate)date;
         }
 
