@@ -27,8 +27,8 @@ namespace SolmeTix
             public override void DecidePolicy(WKWebView webView, WKNavigationResponse navigationResponse, Action<WKNavigationResponsePolicy> decisionHandler)
             {
                 // For HTTP responses the web view's cookies are copied into the shared store so later
-                // native requests see them; other responses (HTML strings, local files) are allowed
-                // at once.
+                // native requests see them; other responses (HTML strings, local files) carry none.
+                // Every response is allowed.
                 if (navigationResponse.Response is NSHttpUrlResponse)
                 {
                     webView.Configuration.WebsiteDataStore.HttpCookieStore.GetAllCookies((cookies) =>
@@ -38,11 +38,6 @@ namespace SolmeTix
                             NSHttpCookieStorage.SharedStorage.SetCookie(cookie);
                         });
                     });
-                }
-                else
-                {
-                    decisionHandler?.Invoke(WKNavigationResponsePolicy.Allow);
-                    return;
                 }
                 // Allow is sent without waiting for the cookie copy, so the shared store may lag
                 // behind this response.
