@@ -1,24 +1,15 @@
-using System;
-using System.Runtime.CompilerServices;
+using Foundation;
 using UIKit;
 
 namespace SolmeTix.Presentation.Bindings
 {
-    public struct CollectionViewCellBindingArgs<T>
+    /// <summary>
+    /// Mutable struct, so it is copied on assignment; changes to a copy do not reach the caller.
+    /// </summary>
+    public struct CollectionViewCellBindingArgs
     {
-        internal CollectionViewCellBindingArgs (CollectionViewCellBindingArgs source)
-        {
-            // The cast throws InvalidCastException when the untyped item is not a T; the other
-            // fields copy across unchanged.
-            Item = (T) source.Item;
-            CellType = source.CellType;
-            Cell = source.Cell;
-            PositionInSection = source.PositionInSection;
-            Category = source.Category;
-        }
-
-        public T Item;
-        public String CellType;
+        public object Item;
+        public string CellType;
         public UICollectionViewCell Cell;
         public ItemPositionEnum PositionInSection;
         public string Category;
