@@ -30,11 +30,11 @@ namespace SolmeTix.Helpers
             textField.ReloadInputViews();
         }
 
-        public static void AddDoneToolbar(this UITextView textField, System.Action onDone = null, string doneButtonText = null)
+        public static void AddDoneToolbar(this UITextView textView, System.Action onDone = null, string doneButtonText = null)
         {
             if (onDone == null)
             {
-                onDone = new System.Action(() => textField.ResignFirstResponder());
+                onDone = new System.Action(() => textView.ResignFirstResponder());
             }
 
             var toolbar = new UIToolbar();
@@ -42,15 +42,15 @@ namespace SolmeTix.Helpers
             toolbar.Items = new[] {
                 new UIBarButtonItem(UIBarButtonSystemItem.FlexibleSpace),
                 new UIBarButtonItem(
-                    doneButtonText ?? (textField.ReturnKeyType == UIReturnKeyType.Default ? "Готово" : textField.ReturnKeyType.ToString("G")),
+                    doneButtonText ?? (textView.ReturnKeyType == UIReturnKeyType.Default ? "Готово" : textView.ReturnKeyType.ToString("G")),
                     UIBarButtonItemStyle.Done,
                     (sender, e) => onDone?.Invoke()
                 )
             };
 
             toolbar.SizeToFit();
-            textField.InputAccessoryView = toolbar;
-            textField.ReloadInputViews();
+            textView.InputAccessoryView = toolbar;
+            textView.ReloadInputViews();
         }
 
         public static void RemoveDoneToolbar(this UITextField textField)
@@ -61,11 +61,11 @@ namespace SolmeTix.Helpers
             textField.ReloadInputViews();
         }
 
-        public static void RemoveDoneToolbar(this UITextView textField)
+        public static void RemoveDoneToolbar(this UITextView textView)
         {
-            if (textField.InputAccessoryView == null) return;
-            textField.InputAccessoryView = null;
-            textField.ReloadInputViews();
+            if (textView.InputAccessoryView == null) return;
+            textView.InputAccessoryView = null;
+            textView.ReloadInputViews();
         }
     }
 }

@@ -56,7 +56,7 @@ namespace SolmeTix.iOS.Tests
 			}
 		}
 
-		class KeptOnlyOnceBinder : BindingController<ProbeView, string>
+		class NeverUnboundBinder : BindingController<ProbeView, string>
 		{
 			public static int Unbinds;
 
@@ -72,7 +72,7 @@ namespace SolmeTix.iOS.Tests
 		static FrameBinderTests()
 		{
 			ReflectionTypes.Register(typeof(ProbeBinder));
-			ReflectionTypes.Register(typeof(KeptOnlyOnceBinder));
+			ReflectionTypes.Register(typeof(NeverUnboundBinder));
 		}
 
 		[Fact]
@@ -129,7 +129,7 @@ namespace SolmeTix.iOS.Tests
 		[Fact]
 		public void Binding_rules_follow_the_binder_declarations()
 		{
-			ProbeBinder.Binds = ProbeBinder.Unbinds = KeptOnlyOnceBinder.Unbinds = 0;
+			ProbeBinder.Binds = ProbeBinder.Unbinds = NeverUnboundBinder.Unbinds = 0;
 			var view = new ProbeView();
 
 			// A null frame reaches the object and string binders.
@@ -146,7 +146,7 @@ namespace SolmeTix.iOS.Tests
 			FrameBinder.Unbind(view);
 			FrameBinder.Unbind(view);
 			Assert.Equal(2, ProbeBinder.Unbinds);
-			Assert.Equal(0, KeptOnlyOnceBinder.Unbinds);
+			Assert.Equal(0, NeverUnboundBinder.Unbinds);
 			Assert.Null(view.GetBindedFrame());
 
 			// CanBind false keeps the binder out.

@@ -16,7 +16,7 @@ namespace SolmeTix.Presentation.Bindings
         public BindableCollectionViewCell (CGRect frame) : base (frame)
         { }
 
-        public BindableCollectionViewCell (IntPtr handler) : base (handler)
+        public BindableCollectionViewCell (IntPtr handle) : base (handle)
         { }
 
         protected abstract void InitializeControls ();
