@@ -10,12 +10,12 @@ namespace SolmeTix
 			if(this.Frame.Text!=null){
 				this.UpdateText();
 			}
-			((INotifyPropertyChanged)this.Frame).PropertyChanged += OnFramePropertyChanged;
+			this.Frame.PropertyChanged += OnFramePropertyChanged;
 		}
 
 		protected override void Unbind()
 		{
-			((INotifyPropertyChanged)this.Frame).PropertyChanged -= OnFramePropertyChanged;
+			this.Frame.PropertyChanged -= OnFramePropertyChanged;
 			base.Unbind ();
 		}
 

@@ -39,7 +39,7 @@ namespace SolmeTix
 		/// </summary>
 		protected override void Unbind()
 		{
-			(View.Source as IDisposable)?.Dispose();
+			View.Source?.Dispose();
 			View.Source = null;
 
 			if (_lastDataSource != null)

@@ -37,7 +37,7 @@ namespace SolmeTix
 
 		protected override void Bind()
 		{
-			_adapter = Frame.As<IListFrameToStackViewAdapter>() ?? (new DefaultListFrameToStackViewAdapter() as IListFrameToStackViewAdapter);
+			_adapter = Frame.As<IListFrameToStackViewAdapter>() ?? new DefaultListFrameToStackViewAdapter();
 			SubscribeOnDataSourceChanged(Frame, OnDataSourceChanged);
 			OnDataSourceChanged();
 		}
@@ -72,10 +72,9 @@ namespace SolmeTix
 		{
 			ClearCells();
 
-			var sourceList = source.Cast<object>();
 			// The total is needed up front to tell the last item apart; for three items positions
 			// come out First, Middle, Last.
-			var count = sourceList.Count();
+			var count = source.Cast<object>().Count();
 			var i = 0;
 			foreach (var item in source)
 			{

@@ -23,7 +23,7 @@ namespace SolmeTix
 			{
 				// Works on a mutable copy because the label's attributed text must be reassigned
 				// for the change to show.
-				var attributedString = (Foundation.NSMutableAttributedString)(View.AttributedText as Foundation.NSMutableAttributedString).MutableCopy();
+				var attributedString = (Foundation.NSMutableAttributedString)View.AttributedText.MutableCopy();
 				// A null string becomes empty here, since NSString needs a value.
 				attributedString.MutableString.SetString(new Foundation.NSString(Frame ?? string.Empty));
 				View.AttributedText = attributedString;

@@ -176,13 +176,11 @@ namespace SolmeTix
 		{
 			if (Frame.Active)
 			{
-				var editableContent = Frame.Text ?? string.Empty;
-				View.Text = editableContent;
+				View.Text = Frame.Text ?? string.Empty;
 			}
 			else
 			{
-				var displayContent = Frame.DisplayText ?? string.Empty;
-				View.Text = displayContent;
+				View.Text = Frame.DisplayText ?? string.Empty;
 			}
 		}
 

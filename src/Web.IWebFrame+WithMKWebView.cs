@@ -21,7 +21,7 @@ namespace SolmeTix
 
         protected override void Bind()
         {
-            ((IFrame)Frame).ExtendBy<IWebManager>(this);
+            Frame.ExtendBy<IWebManager>(this);
 
             // Subscription and the navigation delegate are set before the first load so no
             // navigation callback is missed.
@@ -89,7 +89,7 @@ namespace SolmeTix
                             _propertyChangedBlocked = false;
 
                 Frame.PageLoadingFinished(View.Url.AbsoluteString == null
-                                          ? (Uri)null
+                                          ? null
                                           : new Uri(View.Url.AbsoluteString));
             });
         }

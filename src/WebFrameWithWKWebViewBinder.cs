@@ -168,7 +168,7 @@ namespace SolmeTix
             // The failing address is read from the error's user info under the
             // NSErrorFailingURLStringKey key (an error without it reports no address); reason and
             // description are joined with ". ".
-            var failingUrl = ((NSObject)e.Error.UserInfo["NSErrorFailingURLStringKey"])?.ToString();
+            var failingUrl = e.Error.UserInfo["NSErrorFailingURLStringKey"]?.ToString();
             Frame.PageLoadingFailed(failingUrl == null ? null : new Uri(failingUrl),
                 new Exception(e.Error.LocalizedFailureReason+". "+e.Error.LocalizedDescription));
         }

@@ -57,7 +57,7 @@ namespace SolmeTix.Presentation
             var componentIndex = (int)component;
 
             if (componentIndex >= 0 && componentIndex < _content.Count)
-                return _content.ElementAt((int)component).Count;
+                return _content.ElementAt(componentIndex).Count;
 
             // Unknown components report zero rows rather than throwing.
             return 0;

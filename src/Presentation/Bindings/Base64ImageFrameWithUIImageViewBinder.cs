@@ -44,9 +44,7 @@ namespace SolmeTix.Presentation.Bindings
 
             // Convert.FromBase64String throws FormatException for text that is not valid base64;
             // data UIKit cannot decode yields a null image.
-            UIImage image = UIImage.LoadFromData(NSData.FromArray(Convert.FromBase64String(imageBase64)));
-
-            View.Image = image;
+            View.Image = UIImage.LoadFromData(NSData.FromArray(Convert.FromBase64String(imageBase64)));
         }
     }
 }

@@ -731,8 +731,7 @@ namespace SolmeTix.Presentation.Bindings
 
             // Length after the edit is the current length minus the replaced range plus the new
             // text: 8 chars, range 2, insert 3 gives 9, allowed when MaxLength is 9 or more.
-            var result = (nint)textField.Text.Length - range.Length + (nint)replacementString.Length <= (nint)Frame.MaxLength;
-            return result;
+            return (nint)textField.Text.Length - range.Length + (nint)replacementString.Length <= (nint)Frame.MaxLength;
         }
     }
 

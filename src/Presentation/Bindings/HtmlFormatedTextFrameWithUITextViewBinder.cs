@@ -43,8 +43,7 @@ namespace SolmeTix.Presentation.Bindings
             // before.
             try
             {
-                var strr = GetAttributedString();
-                View.AttributedText = strr;
+                View.AttributedText = GetAttributedString();
             }
             catch (Exception e)
             {

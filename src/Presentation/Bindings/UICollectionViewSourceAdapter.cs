@@ -218,10 +218,9 @@ namespace SolmeTix.Presentation.Bindings
         public override void ItemSelected(UICollectionView collectionView, NSIndexPath indexPath)
         {
             var itemIndex = GetItemIndex(indexPath);
-            // The frame must also be an IDataSourceProvider; the click reports the item the frame
-            // gives for that data-source index.
+            // The click reports the item the frame gives for that data-source index.
             _frame.SelectedItemsIndexes = _frame.SelectedItemsIndexes.AppendItem(itemIndex).ToArray();
-            _frame.ItemClick(((IDataSourceProvider)_frame).GetItemAtIndex(itemIndex));
+            _frame.ItemClick(_frame.GetItemAtIndex(itemIndex));
         }
 
         public override bool ShouldDeselectItem(UICollectionView collectionView, NSIndexPath indexPath)

@@ -127,7 +127,7 @@ namespace SolmeTix.Presentation.Bindings
 			if (!_cachedCellsForCalculations.TryGetValue(cellType, out info) )
 			{
 				_skipHeightCalculation = true;
-				var cell = (UITableViewCell)tableView.DequeueReusableCell(cellType);
+				var cell = tableView.DequeueReusableCell(cellType);
 				_skipHeightCalculation = false;
 				bindableCell = cell as IBindableCell;
 				_cachedCellsForCalculations[cellType] = new CellInfo() { BindableCell = bindableCell};
@@ -139,8 +139,7 @@ namespace SolmeTix.Presentation.Bindings
 
 			if (bindableCell != null)
 			{
-				var res = bindableCell.CalculateHeight(item, tableView.Frame.Width);
-				return res;
+				return bindableCell.CalculateHeight(item, tableView.Frame.Width);
 			}
 
 			// Cells that are not IBindableCell get the table's fixed row height.
@@ -153,7 +152,7 @@ namespace SolmeTix.Presentation.Bindings
 			var item = _dataSource[itemIndex];
 			var cellType = GetItemType(item);
 
-			var cell = (UITableViewCell)_tableView.DequeueReusableCell(cellType, indexPath);
+			var cell = _tableView.DequeueReusableCell(cellType, indexPath);
 
 			// Taps go through gesture recognizers only when table selection is off. The null check
 			// keeps a reused cell from collecting another pair.
@@ -234,8 +233,7 @@ namespace SolmeTix.Presentation.Bindings
 
 			if (bindable != null)
 			{
-				var res = bindable.CalculateHeight(tableView, category, kind, tableView.Frame.Width);
-				return res;
+				return bindable.CalculateHeight(tableView, category, kind, tableView.Frame.Width);
 			}
 
 			if (kind == UICollectionElementKindSection.Header)
@@ -279,14 +277,12 @@ namespace SolmeTix.Presentation.Bindings
 
 		protected virtual UIView GetOrCreateHeaderFooterView(UITableView tableView, string cat , UICollectionElementKindSection kind)
 		{
-			UIView view = tableView.DequeueReusableHeaderFooterView(ConvertCategoryToHeaderFooterReusableIdentifier(cat, kind));
-			return view;
+			return tableView.DequeueReusableHeaderFooterView(ConvertCategoryToHeaderFooterReusableIdentifier(cat, kind));
 		}
 
 		protected virtual string ConvertCategoryToHeaderFooterReusableIdentifier(string category, UICollectionElementKindSection kind)
 		{
-			var categoryStyle = _frame.GetCategoryStyle(category);
-			return categoryStyle;
+			return _frame.GetCategoryStyle(category);
 		}
 
 		public override nint NumberOfSections(UITableView tableView)
@@ -342,8 +338,7 @@ namespace SolmeTix.Presentation.Bindings
 
 		public int GetItemIndex(NSIndexPath indexPath)
 		{
-			var res = _sections[indexPath.Section].ItemIndexes[indexPath.Row];
-			return res;
+			return _sections[indexPath.Section].ItemIndexes[indexPath.Row];
 		}
 
         public NSIndexPath GetIndexPathForItemIndex(int index)
@@ -391,8 +386,7 @@ namespace SolmeTix.Presentation.Bindings
 				{
 					return false;
 				}
-				var res = _sections.Count > 1 || (_sections.Count == 1 && _sections[0].Category != null);
-				return res;
+				return _sections.Count > 1 || (_sections.Count == 1 && _sections[0].Category != null);
 			}
 		}
 
@@ -449,8 +443,7 @@ namespace SolmeTix.Presentation.Bindings
 
 		public string GetItemType(object item)
 		{
-			var res = _frame.GetItemType(item);
-			return res;
+			return _frame.GetItemType(item);
 		}
 
 		public bool IsAnimating { get; private set; }

@@ -46,7 +46,7 @@ namespace SolmeTix.Presentation.Bindings
             View.EditingDidBegin            -= OnEditingDidBegin;
             View.EditingDidEnd              -= OnEditingDidEnd;
             View.Delegate = null;
-            if (((IEditorFrame)Frame).DoneToolbarRequired)
+            if (Frame.DoneToolbarRequired)
                 View.RemoveDoneToolbar();
             base.Unbind();
         }
@@ -115,17 +115,17 @@ namespace SolmeTix.Presentation.Bindings
         
         private void OnEditingDidBegin(object sender, EventArgs e)
         {
-            ((IEditorFrame) Frame).Active = true;
+            Frame.Active = true;
         }
 
         private void OnEditingDidEnd(object sender, EventArgs e)
         {
-            ((IEditorFrame) Frame).Active = false;
+            Frame.Active = false;
         }
 
         private void UpdateHint()
         {
-            View.Placeholder = ((IEditorFrame)Frame).DisplayHint;
+            View.Placeholder = Frame.DisplayHint;
         }
 
         private void UpdatePickerContent()
@@ -165,7 +165,7 @@ namespace SolmeTix.Presentation.Bindings
         
         private void UpdateKeyboardReturnKey()
         {
-            switch (((IEditorFrame)Frame).ReturnKeyType)
+            switch (Frame.ReturnKeyType)
             {
                 case EditorRequestType.Normal:
                     View.ReturnKeyType = UIReturnKeyType.Default;
@@ -192,15 +192,15 @@ namespace SolmeTix.Presentation.Bindings
 
         private void UpdateDoneToolbar()
         {
-            if (((IEditorFrame)Frame).DoneToolbarRequired)
+            if (Frame.DoneToolbarRequired)
             {
                 // Done first commits the picker row and then raises the same editor action as the
                 // return key.
                 View.AddDoneToolbar(() =>
                 {
                     OnDone();
-                    ((IEditorFrame)Frame).RequestEditorAction(((IEditorFrame)Frame).ReturnKeyType);
-                }, ((IEditorFrame)Frame).DoneToolbarButtonName);
+                    Frame.RequestEditorAction(Frame.ReturnKeyType);
+                }, Frame.DoneToolbarButtonName);
                 }
             else
             {
