@@ -122,9 +122,9 @@ namespace UIKit
 			var index = _items.IndexOf(indexPath);
 			if (index < 0)
 				return;
-			var position = scrollPosition.HasFlag(UICollectionViewScrollPosition.Top) ? 1
-				: scrollPosition.HasFlag(UICollectionViewScrollPosition.CenteredVertically) ? 2
-				: scrollPosition.HasFlag(UICollectionViewScrollPosition.Bottom) ? 3 : 0;
+			var position = scrollPosition.HasFlag(UICollectionViewScrollPosition.Top) ? UITableViewScrollPosition.Top
+				: scrollPosition.HasFlag(UICollectionViewScrollPosition.CenteredVertically) ? UITableViewScrollPosition.Middle
+				: scrollPosition.HasFlag(UICollectionViewScrollPosition.Bottom) ? UITableViewScrollPosition.Bottom : UITableViewScrollPosition.None;
 			ScrollRectTo(ItemRect(index), position, animated);
 		}
 

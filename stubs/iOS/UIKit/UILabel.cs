@@ -34,7 +34,7 @@ namespace UIKit
 
 		/// <summary>
 		/// The instance last assigned, so a mutable string stays mutable and edits made to it in
-		/// place show in the label (the stand-in's choice, see the catalog's UILabel notes). After
+		/// place show in the label (the stand-in's choice). After
 		/// Text is set, a new immutable string of that text (null for null), as UIKit returns.
 		/// </summary>
 		public NSAttributedString AttributedText

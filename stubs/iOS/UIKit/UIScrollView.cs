@@ -86,18 +86,18 @@ namespace UIKit
 		internal bool IsVisible(CGRect rect) =>
 			Bounds.Height <= 0 || (rect.Bottom > _contentOffset.Y && rect.Y < _contentOffset.Y + Bounds.Height);
 
-		/// <summary>Scrolls a content rectangle into view: position 1 top, 2 middle, 3 bottom, else minimally.</summary>
-		internal void ScrollRectTo(CGRect rect, int position, bool animated)
+		/// <summary>Scrolls a content rectangle into view at the top, middle or bottom, or, for None, minimally.</summary>
+		internal void ScrollRectTo(CGRect rect, UITableViewScrollPosition position, bool animated)
 		{
 			var height = Bounds.Height;
 			var y = _contentOffset.Y;
-			if (position == 1)
+			if (position == UITableViewScrollPosition.Top)
 				y = rect.Y;
-			else if (position == 2)
+			else if (position == UITableViewScrollPosition.Middle)
 				y = rect.Y + (rect.Height - height) / 2;
-			else if (position == 3 || (position == 0 && rect.Bottom > y + height))
+			else if (position == UITableViewScrollPosition.Bottom || (position == UITableViewScrollPosition.None && rect.Bottom > y + height))
 				y = rect.Bottom - height;
-			if (position == 0 && rect.Y < _contentOffset.Y)
+			if (position == UITableViewScrollPosition.None && rect.Y < _contentOffset.Y)
 				y = rect.Y;
 			y = nfloat.Max(-ContentInset.Top, nfloat.Min(y, ContentSize.Height + ContentInset.Bottom - height));
 			SetContentOffset(new CGPoint(_contentOffset.X, y), animated);

@@ -197,7 +197,7 @@ namespace UIKit
 		public void ScrollToRow(NSIndexPath indexPath, UITableViewScrollPosition atScrollPosition, bool animated)
 		{
 			if (indexPath != null && _rowRects.TryGetValue(indexPath, out var rect))
-				ScrollRectTo(rect, (int)atScrollPosition, animated);
+				ScrollRectTo(rect, atScrollPosition, animated);
 		}
 
 		/// <summary>
